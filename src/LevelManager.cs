@@ -1,0 +1,47 @@
+using DG.Tweening;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace EVDARIA.WordTraveler
+{
+	public class LevelManager : Singleton<LevelManager>
+	{
+		public Image PackImage;
+		public DOTweenAnimation PackImageAnimation;
+		public DOTweenAnimation LevelAnimation;
+
+		public void Awake()
+		{
+			if (DataManager.Instance == null)
+			{
+				SceneManager.LoadScene(0);
+			}
+		}
+		
+		public void Start()
+		{
+			Pack currentPack =
+				Singleton<DataManager>.Instance.Packs.FirstOrDefault(p => p.id == Singleton<DataManager>.Instance.CurrentPack);
+			// With no matching pack the image and banner are left untouched.
+			if (currentPack == null)
+			{
+				return;
+			}
+
+			// This sprite was copied onto the pack by its pack item in the packs scene.
+			PackImage.sprite = currentPack.sprite;
+			
+			AdManager.Instance.ShowBanner();
+		}
+
+		public void GoToGameScene()
+		{
+			DOVirtual.DelayedCall(.5f, (() =>
+			{
+				SceneManager.LoadScene("05_Game");
+			}));
+		}
+	}
+}
