@@ -1,0 +1,86 @@
+using System;
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+
+namespace EVDARIA.WordTraveler {
+    /// <summary>
+    /// Holds the title bar and the dialogs kept across scenes: settings, hints, clues, sync and help.
+    /// The hints and clues dialogs hand out a free item every MinutesBetweenFreeItems.
+    /// </summary>
+    public class DialogManager : Singleton<DialogManager> {
+        [Header( "Title" )]
+        public DOTweenAnimation TitleAnimation;
+        public CanvasGroup TitleCanvasGroup;
+
+        [Header( "Dialogs" )]
+        public GameObject SettingsDialog;
+        public GameObject HintsDialog;
+        public GameObject CluesDialog;
+        public GameObject SyncDialog;
+        public GameObject HelpDialog;
+
+        [Header( "Free items" )]
+        public Countdown HintsCountdown;
+        public Countdown CluesCountdown;
+
+        public void OpenSettingsDialog() {
+            SettingsDialog.SetActive( true );
+        }
+
+        public void OpenHintsDialog(TextMeshProUGUI counterText) {
+            HintsDialog.SetActive( true );
+
+            var gameData = DataManager.Instance.GameData;
+            if (FreeItemDue( ref gameData.FreeHintTime, HintsCountdown )) {
+                gameData.HintsAvailable++;
+                counterText.text = gameData.HintsAvailable.ToString();
+                DataManager.Instance.Save();
+            }
+        }
+
+        public void OpenCluesDialog(TextMeshProUGUI counterText) {
+            CluesDialog.SetActive( true );
+
+            var gameData = DataManager.Instance.GameData;
+            if (FreeItemDue( ref gameData.FreeClueTime, CluesCountdown )) {
+                gameData.CluesAvailable++;
+                counterText.text = gameData.CluesAvailable.ToString();
+                DataManager.Instance.Save();
+            }
+        }
+
+        public void OpenSyncDialog() {
+            SyncDialog.SetActive( true );
+        }
+
+        public void OpenHelpDialog() {
+            HelpDialog.SetActive( true );
+        }
+
+        /// <summary>
+        /// The settings dialog's sound switch.
+        /// </summary>
+        public void ToggleSound() {
+            DataManager.Instance.GameData.SoundOn = !DataManager.Instance.GameData.SoundOn;
+            DataManager.Instance.Save();
+        }
+
+        /// <summary>
+        /// True, with the time stored as now, once the minutes since the stored time have passed;
+        /// otherwise the countdown runs to the next free item. Times are local, as Countdown reads them.
+        /// </summary>
+        private bool FreeItemDue(ref string storedTime, Countdown countdown) {
+            var nextFreeItem = DateTime.Parse( storedTime ).AddMinutes( DataManager.Instance.MinutesBetweenFreeItems );
+            if (DateTime.Now >= nextFreeItem) {
+                storedTime = DateTime.Now.ToString();
+                countdown.gameObject.SetActive( false );
+                return true;
+            }
+
+            countdown.gameObject.SetActive( true );
+            countdown.StartTimer( nextFreeItem );
+            return false;
+        }
+    }
+}
