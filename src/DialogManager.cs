@@ -30,24 +30,14 @@ namespace EVDARIA.WordTraveler {
 
         public void OpenHintsDialog(TextMeshProUGUI counterText) {
             HintsDialog.SetActive( true );
-
             var gameData = DataManager.Instance.GameData;
-            if (FreeItemDue( ref gameData.FreeHintTime, HintsCountdown )) {
-                gameData.HintsAvailable++;
-                counterText.text = gameData.HintsAvailable.ToString();
-                DataManager.Instance.Save();
-            }
+            GiveFreeItem( ref gameData.FreeHintTime, ref gameData.HintsAvailable, HintsCountdown, counterText );
         }
 
         public void OpenCluesDialog(TextMeshProUGUI counterText) {
             CluesDialog.SetActive( true );
-
             var gameData = DataManager.Instance.GameData;
-            if (FreeItemDue( ref gameData.FreeClueTime, CluesCountdown )) {
-                gameData.CluesAvailable++;
-                counterText.text = gameData.CluesAvailable.ToString();
-                DataManager.Instance.Save();
-            }
+            GiveFreeItem( ref gameData.FreeClueTime, ref gameData.CluesAvailable, CluesCountdown, counterText );
         }
 
         public void OpenSyncDialog() {
@@ -67,20 +57,23 @@ namespace EVDARIA.WordTraveler {
         }
 
         /// <summary>
-        /// True, with the time stored as now, once the minutes since the stored time have passed;
-        /// otherwise the countdown runs to the next free item. Times are local, as Countdown reads them.
+        /// Once the minutes since the stored time have passed, adds one item, stores the time as now
+        /// and saves; otherwise the countdown runs to the next free item. Times are local, as
+        /// Countdown reads them.
         /// </summary>
-        private bool FreeItemDue(ref string storedTime, Countdown countdown) {
+        private void GiveFreeItem(ref string storedTime, ref int available, Countdown countdown, TextMeshProUGUI counterText) {
             var nextFreeItem = DateTime.Parse( storedTime ).AddMinutes( DataManager.Instance.MinutesBetweenFreeItems );
-            if (DateTime.Now >= nextFreeItem) {
-                storedTime = DateTime.Now.ToString();
-                countdown.gameObject.SetActive( false );
-                return true;
+            if (DateTime.Now < nextFreeItem) {
+                countdown.gameObject.SetActive( true );
+                countdown.StartTimer( nextFreeItem );
+                return;
             }
 
-            countdown.gameObject.SetActive( true );
-            countdown.StartTimer( nextFreeItem );
-            return false;
+            countdown.gameObject.SetActive( false );
+            storedTime = DateTime.Now.ToString();
+            available++;
+            counterText.text = available.ToString();
+            DataManager.Instance.Save();
         }
     }
 }
