@@ -24,9 +24,6 @@ namespace UnityEngine {
     public struct Vector2 {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
@@ -234,7 +231,6 @@ namespace UnityEngine {
 
         public Transform parent { get => _parent; set => SetParent(value); }
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => children.Count;
 
         public void SetParent(Transform parent, bool worldPositionStays = true) {
             _parent?.children.Remove(this);
@@ -259,10 +255,7 @@ namespace UnityEngine {
 
     public class Sprite : Object { }
 
-    public class SpriteRenderer : Behaviour {
-        public Sprite sprite;
-        public Color color = Color.white;
-    }
+    public class SpriteRenderer : Behaviour { }
 
     public class TextAsset : Object {
         public TextAsset(string text) { this.text = text; }
@@ -302,10 +295,9 @@ namespace UnityEngine {
     }
 
     public class AudioSource : Behaviour {
-        public AudioClip clip;
         public float pitch = 1f;
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        public void Play() => isPlaying = true;
     }
 
     public static class Screen {
@@ -315,8 +307,6 @@ namespace UnityEngine {
 
     public static class Time {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Debug {
@@ -343,7 +333,6 @@ namespace UnityEngine {
     public static class PlayerPrefs {
         private static readonly Dictionary<string, int> Ints = new Dictionary<string, int>();
         public static void SetInt(string key, int value) => Ints[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => Ints.TryGetValue(key, out var v) ? v : defaultValue;
     }
 
     public static class Resources {
@@ -380,9 +369,7 @@ namespace UnityEngine {
 
         /// <summary>Runs one frame: Start where due, Update, LateUpdate, then a pending scene load.</summary>
         public static void Step(float deltaTime = 1f / 30) {
-            Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
             foreach (var b in Behaviours().Where(b => !b.started)) {
                 if (b.isActiveAndEnabled && !b.destroyed) {
                     b.started = true;
