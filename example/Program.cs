@@ -77,7 +77,7 @@ namespace Example {
 
         /// <summary>Presses the active button of that name, if it can be pressed.</summary>
         public static bool Tap(string name) {
-            var button = Active().SelectMany(o => o.GetComponents<Button>()).FirstOrDefault(b => b.name == name);
+            var button = Shown<Button>(name);
             if (button == null || !CanPress(button)) {
                 Console.WriteLine(button == null ? "No button " + name : name + " is locked");
                 return false;
@@ -91,7 +91,7 @@ namespace Example {
         /// others enter it, and the touch ends on the last.
         /// </summary>
         public static void Swipe(params string[] points) {
-            var tiles = points.Select(p => Active().SelectMany(o => o.GetComponents<Tile>()).FirstOrDefault(t => t.name == p)).ToList();
+            var tiles = points.Select(Shown<Tile>).ToList();
             for (int i = 0; i < tiles.Count; i++) {
                 if (tiles[i] == null) {
                     Console.WriteLine("No tile " + points[i]);
@@ -126,6 +126,11 @@ namespace Example {
         /// <summary>Active objects that are not scaled to nothing, in the order they were made.</summary>
         private static System.Collections.Generic.IEnumerable<GameObject> Active() {
             return Engine.Objects.Where(o => o.activeInHierarchy && Visible(o.transform));
+        }
+
+        /// <summary>The first shown component of that type on an object of that name.</summary>
+        private static T Shown<T>(string name) where T : Component {
+            return Active().SelectMany(o => o.GetComponents<T>()).FirstOrDefault(c => c.name == name);
         }
 
         private static bool Visible(Transform t) {
