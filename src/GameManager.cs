@@ -59,6 +59,7 @@ namespace EVDARIA.WordTraveler {
     private readonly RectPoint _nullPoint = new RectPoint(100, 100);
 
     private bool _beingTouched;
+    private bool _movingTiles;
     private IGrid<Tile, RectPoint> _grid;
     private IMap3D<RectPoint> _map;
     private Tile _lastTile;
@@ -89,6 +90,7 @@ namespace EVDARIA.WordTraveler {
     public void Awake() {
       if (DataManager.Instance == null) {
         SceneManager.LoadScene(0);
+        enabled = false;
       }
     }
 
@@ -293,7 +295,7 @@ namespace EVDARIA.WordTraveler {
         Hand.DOFade(0f, 0.3f);
       }
 
-      if (_beingTouched) {
+      if (_beingTouched || _movingTiles) {
         return;
       }
 
@@ -330,8 +332,7 @@ namespace EVDARIA.WordTraveler {
         return;
       }
 
-      // Clearing the flag here blocks new swipes until the drop tweens in MoveTiles set it false
-      // again at their end.
+      // A found word keeps new swipes out through _movingTiles until MoveTiles is done.
       _beingTouched = false;
 
       // Not a correct word?
@@ -369,6 +370,7 @@ namespace EVDARIA.WordTraveler {
           PoolManager.Pools["Audio"].Spawn(AnswerFoundSound);
         }
 
+        _movingTiles = true;
         // Runs in LateUpdate so tile states set during this frame's input are already final.
         Timing.StartLateUpdateCoroutine(MoveTiles(index));
       }
@@ -610,7 +612,7 @@ namespace EVDARIA.WordTraveler {
         tile.transform
           .DOLocalMoveY(_map[newPoint].y, tile.DropDuration)
           .OnComplete(() => {
-            _beingTouched = false; // Hack to keep coming touches out until drop done!
+            _beingTouched = false; // Touches stay out through _movingTiles until MoveTiles ends.
           });
         tile.name = newPoint.ToString();
         _grid[newPoint] = tile;
@@ -618,6 +620,7 @@ namespace EVDARIA.WordTraveler {
 
       // Waits for the drop tweens to finish before checking whether the level is cleared.
       yield return Timing.WaitForSeconds(1.5f);
+      _movingTiles = false;
 
       // The level ends when every cell holds only out-of-play tiles.
       if (!_grid.Values.Any(t => t.State != Tile.STATE.OUT_OF_PLAY)) {

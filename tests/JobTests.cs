@@ -87,6 +87,9 @@ namespace Tests {
             OpenLevel(2, 2);
             Assert.Equal("___ ___ ___", Answers());
 
+            Program.Swipe("0,1", "1,1", "2,1");
+            Program.Run(0.5f);
+            // M, A and P are still dropping: this swipe is ignored.
             Swipe("0,1", "1,1", "2,1");
             Assert.Equal("SEA ___ ___", Answers());
             Assert.Equal("M", Shown("Game/Grid/0,1/Letter"));
@@ -96,6 +99,7 @@ namespace Tests {
             Assert.Equal("M", Shown("Game/Grid/0,1/Letter"));
 
             Swipe("0,1", "1,1", "2,1");
+            Assert.Equal("SEA MAP ___", Answers());
             Swipe("0,2", "1,2", "2,2");
             Assert.Equal("06_LevelComplete", Scene);
         }
