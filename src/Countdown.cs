@@ -23,8 +23,8 @@ namespace EVDARIA.WordTraveler {
                 _startTimer = false;
                 gameObject.SetActive( false );
             } else {
-                // Rebuilt from hours, minutes and seconds so fractions of a second are not shown.
-                timeText.text = new TimeSpan(currentTime.Hours, currentTime.Minutes, currentTime.Seconds).ToString();
+                // Rebuilt from days, hours, minutes and seconds so fractions of a second are not shown.
+                timeText.text = new TimeSpan(currentTime.Days, currentTime.Hours, currentTime.Minutes, currentTime.Seconds).ToString();
             }
         }
 

@@ -27,11 +27,13 @@ namespace EVDARIA.WordTraveler {
 
         /// <summary>
         /// If no DataManager exists yet, for example when this scene is opened directly, load scene
-        /// 0 so the shared data is created first.
+        /// 0 so the shared data is created first, and stay disabled so Start does not run without it.
         /// </summary>
         public void Awake() {
-            if(Singleton<DataManager>.Instance == null)
+            if(Singleton<DataManager>.Instance == null) {
                 SceneManager.LoadScene( 0 );
+                enabled = false;
+            }
         }
 
         public void Start() {

@@ -17,6 +17,7 @@ namespace EVDARIA.WordTraveler
 			if (DataManager.Instance == null)
 			{
 				SceneManager.LoadScene(0);
+				enabled = false;
 			}
 		}
 		

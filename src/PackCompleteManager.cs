@@ -28,8 +28,10 @@ namespace EVDARIA.WordTraveler {
         private bool _giveThemHintsForSharing;
 
         public void Awake() {
-            if (Singleton<DataManager>.Instance == null)
+            if (Singleton<DataManager>.Instance == null) {
                 SceneManager.LoadScene( 0 );
+                enabled = false;
+            }
         }
 
         private void Start() {

@@ -14,6 +14,7 @@ namespace EVDARIA.WordTraveler
 			if (DataManager.Instance == null)
 			{
 				SceneManager.LoadScene(0);
+				enabled = false;
 			}
 		}
 

@@ -21,6 +21,7 @@ namespace EVDARIA.WordTraveler
 			if (DataManager.Instance == null)
 			{
 				SceneManager.LoadScene(0);
+				enabled = false;
 			}
 
 			gameObject.AddComponent<RateMyApp>();
