@@ -27,18 +27,18 @@ public class ES2UserType_UnityEngineRectTransform : ES2Type
 		writer.Write<UnityEngine.Vector2>(data.pivot);
 		writer.Write<UnityEngine.Vector2>(data.offsetMin);
 		writer.Write<UnityEngine.Vector2>(data.offsetMax);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).position);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).localPosition);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).eulerAngles);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).localEulerAngles);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).right);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).up);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).forward);
-		writer.Write<UnityEngine.Quaternion>(((UnityEngine.Transform)data).rotation);
-		writer.Write<UnityEngine.Quaternion>(((UnityEngine.Transform)data).localRotation);
-		writer.Write<UnityEngine.Vector3>(((UnityEngine.Transform)data).localScale);
-		writer.Write<bool>(((UnityEngine.Transform)data).hasChanged);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<UnityEngine.Vector3>(data.position);
+		writer.Write<UnityEngine.Vector3>(data.localPosition);
+		writer.Write<UnityEngine.Vector3>(data.eulerAngles);
+		writer.Write<UnityEngine.Vector3>(data.localEulerAngles);
+		writer.Write<UnityEngine.Vector3>(data.right);
+		writer.Write<UnityEngine.Vector3>(data.up);
+		writer.Write<UnityEngine.Vector3>(data.forward);
+		writer.Write<UnityEngine.Quaternion>(data.rotation);
+		writer.Write<UnityEngine.Quaternion>(data.localRotation);
+		writer.Write<UnityEngine.Vector3>(data.localScale);
+		writer.Write<bool>(data.hasChanged);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -66,18 +66,18 @@ public class ES2UserType_UnityEngineRectTransform : ES2Type
 		data.pivot = reader.Read<UnityEngine.Vector2>();
 		data.offsetMin = reader.Read<UnityEngine.Vector2>();
 		data.offsetMax = reader.Read<UnityEngine.Vector2>();
-		((UnityEngine.Transform)data).position = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).localPosition = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).eulerAngles = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).localEulerAngles = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).right = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).up = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).forward = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).rotation = reader.Read<UnityEngine.Quaternion>();
-		((UnityEngine.Transform)data).localRotation = reader.Read<UnityEngine.Quaternion>();
-		((UnityEngine.Transform)data).localScale = reader.Read<UnityEngine.Vector3>();
-		((UnityEngine.Transform)data).hasChanged = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.position = reader.Read<UnityEngine.Vector3>();
+		data.localPosition = reader.Read<UnityEngine.Vector3>();
+		data.eulerAngles = reader.Read<UnityEngine.Vector3>();
+		data.localEulerAngles = reader.Read<UnityEngine.Vector3>();
+		data.right = reader.Read<UnityEngine.Vector3>();
+		data.up = reader.Read<UnityEngine.Vector3>();
+		data.forward = reader.Read<UnityEngine.Vector3>();
+		data.rotation = reader.Read<UnityEngine.Quaternion>();
+		data.localRotation = reader.Read<UnityEngine.Quaternion>();
+		data.localScale = reader.Read<UnityEngine.Vector3>();
+		data.hasChanged = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
@@ -109,9 +109,9 @@ public class ES2UserType_UnityEngineUICanvasScaler : ES2Type
 		writer.Write<System.Single>(data.dynamicPixelsPerUnit);
 		// The inherited MonoBehaviour, Behaviour and Object values come after the type's own
 		// fields, the same tail used by every UI type here.
-		writer.Write<System.Boolean>(((UnityEngine.MonoBehaviour)data).useGUILayout);
-		writer.Write<System.Boolean>(((UnityEngine.Behaviour)data).enabled);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<System.Boolean>(data.useGUILayout);
+		writer.Write<System.Boolean>(data.enabled);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -135,9 +135,9 @@ public class ES2UserType_UnityEngineUICanvasScaler : ES2Type
 		data.fallbackScreenDPI = reader.Read<System.Single>();
 		data.defaultSpriteDPI = reader.Read<System.Single>();
 		data.dynamicPixelsPerUnit = reader.Read<System.Single>();
-		((UnityEngine.MonoBehaviour)data).useGUILayout = reader.Read<System.Boolean>();
-		((UnityEngine.Behaviour)data).enabled = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.useGUILayout = reader.Read<System.Boolean>();
+		data.enabled = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
@@ -156,9 +156,9 @@ public class ES2UserType_UnityEngineUIContentSizeFitter : ES2Type
 		
 		writer.Write<UnityEngine.UI.ContentSizeFitter.FitMode>(data.horizontalFit);
 		writer.Write<UnityEngine.UI.ContentSizeFitter.FitMode>(data.verticalFit);
-		writer.Write<System.Boolean>(((UnityEngine.MonoBehaviour)data).useGUILayout);
-		writer.Write<System.Boolean>(((UnityEngine.Behaviour)data).enabled);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<System.Boolean>(data.useGUILayout);
+		writer.Write<System.Boolean>(data.enabled);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -174,9 +174,9 @@ public class ES2UserType_UnityEngineUIContentSizeFitter : ES2Type
 		
 		data.horizontalFit = reader.Read<UnityEngine.UI.ContentSizeFitter.FitMode>();
 		data.verticalFit = reader.Read<UnityEngine.UI.ContentSizeFitter.FitMode>();
-		((UnityEngine.MonoBehaviour)data).useGUILayout = reader.Read<System.Boolean>();
-		((UnityEngine.Behaviour)data).enabled = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.useGUILayout = reader.Read<System.Boolean>();
+		data.enabled = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
@@ -195,9 +195,9 @@ public class ES2UserType_UnityEngineUIGraphicRaycaster : ES2Type
 		
 		writer.Write<System.Boolean>(data.ignoreReversedGraphics);
 		writer.Write<UnityEngine.UI.GraphicRaycaster.BlockingObjects>(data.blockingObjects);
-		writer.Write<System.Boolean>(((UnityEngine.MonoBehaviour)data).useGUILayout);
-		writer.Write<System.Boolean>(((UnityEngine.Behaviour)data).enabled);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<System.Boolean>(data.useGUILayout);
+		writer.Write<System.Boolean>(data.enabled);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -213,9 +213,9 @@ public class ES2UserType_UnityEngineUIGraphicRaycaster : ES2Type
 		
 		data.ignoreReversedGraphics = reader.Read<System.Boolean>();
 		data.blockingObjects = reader.Read<UnityEngine.UI.GraphicRaycaster.BlockingObjects>();
-		((UnityEngine.MonoBehaviour)data).useGUILayout = reader.Read<System.Boolean>();
-		((UnityEngine.Behaviour)data).enabled = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.useGUILayout = reader.Read<System.Boolean>();
+		data.enabled = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
@@ -245,12 +245,12 @@ public class ES2UserType_UnityEngineUIImage : ES2Type
 		// shift every value after it.
 		writer.Write<System.Int32>(data.fillOrigin);
 		writer.Write<System.Single>(data.alphaHitTestMinimumThreshold);
-		writer.Write<System.Boolean>(((UnityEngine.UI.MaskableGraphic)data).maskable);
-		writer.Write<UnityEngine.Color>(((UnityEngine.UI.Graphic)data).color);
-		writer.Write<System.Boolean>(((UnityEngine.UI.Graphic)data).raycastTarget);
-		writer.Write<System.Boolean>(((UnityEngine.MonoBehaviour)data).useGUILayout);
-		writer.Write<System.Boolean>(((UnityEngine.Behaviour)data).enabled);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<System.Boolean>(data.maskable);
+		writer.Write<UnityEngine.Color>(data.color);
+		writer.Write<System.Boolean>(data.raycastTarget);
+		writer.Write<System.Boolean>(data.useGUILayout);
+		writer.Write<System.Boolean>(data.enabled);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -272,12 +272,12 @@ public class ES2UserType_UnityEngineUIImage : ES2Type
 		data.fillClockwise = reader.Read<System.Boolean>();
 		data.fillOrigin = reader.Read<System.Int32>();
 		data.alphaHitTestMinimumThreshold = reader.Read<System.Single>();
-		((UnityEngine.UI.MaskableGraphic)data).maskable = reader.Read<System.Boolean>();
-		((UnityEngine.UI.Graphic)data).color = reader.Read<UnityEngine.Color>();
-		((UnityEngine.UI.Graphic)data).raycastTarget = reader.Read<System.Boolean>();
-		((UnityEngine.MonoBehaviour)data).useGUILayout = reader.Read<System.Boolean>();
-		((UnityEngine.Behaviour)data).enabled = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.maskable = reader.Read<System.Boolean>();
+		data.color = reader.Read<UnityEngine.Color>();
+		data.raycastTarget = reader.Read<System.Boolean>();
+		data.useGUILayout = reader.Read<System.Boolean>();
+		data.enabled = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
@@ -302,9 +302,9 @@ public class ES2UserType_UnityEngineUILayoutElement : ES2Type
 		writer.Write<System.Single>(data.preferredHeight);
 		writer.Write<System.Single>(data.flexibleWidth);
 		writer.Write<System.Single>(data.flexibleHeight);
-		writer.Write<System.Boolean>(((UnityEngine.MonoBehaviour)data).useGUILayout);
-		writer.Write<System.Boolean>(((UnityEngine.Behaviour)data).enabled);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<System.Boolean>(data.useGUILayout);
+		writer.Write<System.Boolean>(data.enabled);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -325,16 +325,15 @@ public class ES2UserType_UnityEngineUILayoutElement : ES2Type
 		data.preferredHeight = reader.Read<System.Single>();
 		data.flexibleWidth = reader.Read<System.Single>();
 		data.flexibleHeight = reader.Read<System.Single>();
-		((UnityEngine.MonoBehaviour)data).useGUILayout = reader.Read<System.Boolean>();
-		((UnityEngine.Behaviour)data).enabled = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.useGUILayout = reader.Read<System.Boolean>();
+		data.enabled = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
 /// <summary>
-/// Saves and restores VerticalLayoutGroup. Spacing and force-expand come from
-/// HorizontalOrVerticalLayoutGroup and alignment from LayoutGroup, so the casts pick the declaring
-/// base.
+/// Saves and restores VerticalLayoutGroup: the spacing and force-expand values of
+/// HorizontalOrVerticalLayoutGroup, then the alignment of LayoutGroup.
 /// </summary>
 public class ES2UserType_UnityEngineUIVerticalLayoutGroup : ES2Type
 {
@@ -346,13 +345,13 @@ public class ES2UserType_UnityEngineUIVerticalLayoutGroup : ES2Type
 	{
 		UnityEngine.UI.VerticalLayoutGroup data = (UnityEngine.UI.VerticalLayoutGroup)obj;
 		
-		writer.Write<System.Single>(((UnityEngine.UI.HorizontalOrVerticalLayoutGroup)data).spacing);
-		writer.Write<System.Boolean>(((UnityEngine.UI.HorizontalOrVerticalLayoutGroup)data).childForceExpandWidth);
-		writer.Write<System.Boolean>(((UnityEngine.UI.HorizontalOrVerticalLayoutGroup)data).childForceExpandHeight);
-		writer.Write<UnityEngine.TextAnchor>(((UnityEngine.UI.LayoutGroup)data).childAlignment);
-		writer.Write<System.Boolean>(((UnityEngine.MonoBehaviour)data).useGUILayout);
-		writer.Write<System.Boolean>(((UnityEngine.Behaviour)data).enabled);
-		writer.Write<UnityEngine.HideFlags>(((UnityEngine.Object)data).hideFlags);
+		writer.Write<System.Single>(data.spacing);
+		writer.Write<System.Boolean>(data.childForceExpandWidth);
+		writer.Write<System.Boolean>(data.childForceExpandHeight);
+		writer.Write<UnityEngine.TextAnchor>(data.childAlignment);
+		writer.Write<System.Boolean>(data.useGUILayout);
+		writer.Write<System.Boolean>(data.enabled);
+		writer.Write<UnityEngine.HideFlags>(data.hideFlags);
 	}
 	
 	public override object Read(ES2Reader reader)
@@ -366,13 +365,13 @@ public class ES2UserType_UnityEngineUIVerticalLayoutGroup : ES2Type
 	{
 		UnityEngine.UI.VerticalLayoutGroup data = (UnityEngine.UI.VerticalLayoutGroup)c;
 		
-		((UnityEngine.UI.HorizontalOrVerticalLayoutGroup)data).spacing = reader.Read<System.Single>();
-		((UnityEngine.UI.HorizontalOrVerticalLayoutGroup)data).childForceExpandWidth = reader.Read<System.Boolean>();
-		((UnityEngine.UI.HorizontalOrVerticalLayoutGroup)data).childForceExpandHeight = reader.Read<System.Boolean>();
-		((UnityEngine.UI.LayoutGroup)data).childAlignment = reader.Read<UnityEngine.TextAnchor>();
-		((UnityEngine.MonoBehaviour)data).useGUILayout = reader.Read<System.Boolean>();
-		((UnityEngine.Behaviour)data).enabled = reader.Read<System.Boolean>();
-		((UnityEngine.Object)data).hideFlags = reader.Read<UnityEngine.HideFlags>();
+		data.spacing = reader.Read<System.Single>();
+		data.childForceExpandWidth = reader.Read<System.Boolean>();
+		data.childForceExpandHeight = reader.Read<System.Boolean>();
+		data.childAlignment = reader.Read<UnityEngine.TextAnchor>();
+		data.useGUILayout = reader.Read<System.Boolean>();
+		data.enabled = reader.Read<System.Boolean>();
+		data.hideFlags = reader.Read<UnityEngine.HideFlags>();
 	}
 }
 
@@ -426,11 +425,11 @@ public sealed class ES2_AudioClip : ES2Type
 		int frequency = 0;
 		// The field count is read first. Fields come back strictly in index order, so a count
 		// below 5 stops before the clip is created and Read returns null.
-		int byteLength = reader.reader.ReadByte();
+		int fieldCount = reader.reader.ReadByte();
 		
 		// Each pass consumes exactly one field. Any index from 5 up hits the default branch and
 		// returns the clip already built, without reading further bytes.
-		for(int i = 0; i < byteLength; i++)
+		for(int i = 0; i < fieldCount; i++)
 		{
 			switch(i)
 			{
