@@ -30,25 +30,25 @@ namespace EVDARIA.WordTraveler {
         /// 0 so the shared data is created first, and stay disabled so Start does not run without it.
         /// </summary>
         public void Awake() {
-            if(Singleton<DataManager>.Instance == null) {
+            if(DataManager.Instance == null) {
                 SceneManager.LoadScene( 0 );
                 enabled = false;
             }
         }
 
         public void Start() {
-            if (Singleton<DataManager>.Instance.GameData.SoundOn) {
+            if (DataManager.Instance.GameData.SoundOn) {
                 PoolManager.Pools[ "Audio" ].Spawn( LevelCompleteSound ).Play();
             }
 
             // If the current pack or level can't be found, the screen stays unfilled and no
             // progress is recorded.
-            var pack = Singleton<DataManager>.Instance.Packs.FirstOrDefault(p => p.id == Singleton<DataManager>.Instance.CurrentPack);
+            var pack = DataManager.Instance.Packs.FirstOrDefault(p => p.id == DataManager.Instance.CurrentPack);
 
             if (pack == null)
                 return;
 
-            var level = Singleton<DataManager>.Instance.Levels.FirstOrDefault(l => l.packId == Singleton<DataManager>.Instance.CurrentPack && l.levelInPack == Singleton<DataManager>.Instance.CurrentLevel);
+            var level = DataManager.Instance.Levels.FirstOrDefault(l => l.packId == DataManager.Instance.CurrentPack && l.levelInPack == DataManager.Instance.CurrentLevel);
 
             if (level == null)
                 return;
@@ -59,12 +59,12 @@ namespace EVDARIA.WordTraveler {
 
             // CurrentLevel is advanced here, but the progress check below reads level.id, so this
             // order doesn't affect it.
-            Singleton<DataManager>.Instance.CurrentLevel++;
+            DataManager.Instance.CurrentLevel++;
 
             // Progress[1] holds the next level id to unlock, so the reward only shows when this
             // level raises it. For example, finishing level id 7 with Progress[1] at 7 sets it to
             // 8. A replay then finds 8 and hides the button.
-            if (level.id + 1 > Singleton<DataManager>.Instance.GameData.Progress[ 1 ]) {
+            if (level.id + 1 > DataManager.Instance.GameData.Progress[ 1 ]) {
                 // Levels 5, 10 and 15 of a pack award a clue, and every other level awards a hint.
                 switch (level.levelInPack) {
                     case 5:
@@ -80,10 +80,10 @@ namespace EVDARIA.WordTraveler {
                 }
 
                 // Saved at once so the unlock is kept even if the app quits on this screen.
-                Singleton<DataManager>.Instance.GameData.Progress[ 1 ] = level.id + 1;
-                Singleton<DataManager>.Instance.Save();
+                DataManager.Instance.GameData.Progress[ 1 ] = level.id + 1;
+                DataManager.Instance.Save();
 
-                Singleton<AnalyticsManager>.Instance.LevelCompleted( level.id );
+                AnalyticsManager.Instance.LevelCompleted( level.id );
             } else {
                 ShareButtonText.text = "Thank you for watching!";
                 ShareButton.gameObject.SetActive( false );
@@ -94,11 +94,11 @@ namespace EVDARIA.WordTraveler {
             DOVirtual.DelayedCall( 0.5f, () => {
                 // CurrentLevel was already incremented in Start, so 6, 11 and 16 mean levels 5, 10
                 // and 15 were just finished.
-                switch (Singleton<DataManager>.Instance.CurrentLevel) {
+                switch (DataManager.Instance.CurrentLevel) {
                     case 6:
                     case 11:
                     case 16:
-                        Singleton<AdManager>.Instance.ShowInterstitial();
+                        AdManager.Instance.ShowInterstitial();
                         break;
                 }
 
@@ -108,7 +108,7 @@ namespace EVDARIA.WordTraveler {
 
         public void OnWatchAd() {
             // The ad placement is picked from the sound setting.
-            var option = Singleton<DataManager>.Instance.GameData.SoundOn ? "rewardedVideo" : "rewardedVideoMuted";
+            var option = DataManager.Instance.GameData.SoundOn ? "rewardedVideo" : "rewardedVideoMuted";
 
             if (!Advertisement.IsReady( option )) {
                 NPBinding.UI.ShowToast( "Oops! Could not load advertisement. Check your internet connection.", eToastMessageLength.LONG );
@@ -127,16 +127,16 @@ namespace EVDARIA.WordTraveler {
                     // must match exactly.
                     if (ShareButtonText.text == "Watch ad for a clue!") {
                         NPBinding.UI.ShowToast( "Thank you for watching.  +1 Clue!", eToastMessageLength.LONG );
-                        Singleton<DataManager>.Instance.GameData.CluesAvailable += 1;
+                        DataManager.Instance.GameData.CluesAvailable += 1;
                     } else {
                         NPBinding.UI.ShowToast( "Thank you for watching.  +1 Hint!", eToastMessageLength.LONG );
-                        Singleton<DataManager>.Instance.GameData.HintsAvailable += 1;
+                        DataManager.Instance.GameData.HintsAvailable += 1;
                     }
 
                     ShareButtonText.text = "Thank you for watching!";
 
                     // Saved straight away so the reward survives a quit.
-                    Singleton<DataManager>.Instance.Save();
+                    DataManager.Instance.Save();
 
                     break;
 

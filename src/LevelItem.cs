@@ -43,17 +43,17 @@ namespace EVDARIA.WordTraveler
 		{
 			// Items are matched by position within the current pack, so LevelId is an in-pack
 			// number, not a global id.
-			_level =Singleton<DataManager>.Instance.Levels.FirstOrDefault(l =>
-				l.packId == Singleton<DataManager>.Instance.CurrentPack && l.levelInPack == LevelId);
+			_level = DataManager.Instance.Levels.FirstOrDefault(l =>
+				l.packId == DataManager.Instance.CurrentPack && l.levelInPack == LevelId);
 			if (_level == null)
 			{
 				Destroy(gameObject);
 				return;
 			}
 			
-			if (_pack == null || _pack.id != Singleton<DataManager>.Instance.CurrentPack)
+			if (_pack == null || _pack.id != DataManager.Instance.CurrentPack)
 			{
-				_pack = Singleton<DataManager>.Instance.Packs.FirstOrDefault(p => p.id == Singleton<DataManager>.Instance.CurrentPack);
+				_pack = DataManager.Instance.Packs.FirstOrDefault(p => p.id == DataManager.Instance.CurrentPack);
 			}
 
 			if (_pack == null)
@@ -110,19 +110,19 @@ namespace EVDARIA.WordTraveler
 				
 			int hintsForLevel = 0;
 			// A missing key leaves hintsForLevel at 0, so the hint icon stays hidden.
-			Singleton<DataManager>.Instance.GameData.HintsPerLevel.TryGetValue(_level.id.ToString(), out hintsForLevel);
+			DataManager.Instance.GameData.HintsPerLevel.TryGetValue(_level.id.ToString(), out hintsForLevel);
 			if (hintsForLevel > 0)
 			{
 				HintImage.gameObject.SetActive(true);
 			}
 			
-			if (Singleton<DataManager>.Instance.GameData.LevelsWithClues.Any(i => i == _level.id))
+			if (DataManager.Instance.GameData.LevelsWithClues.Any(i => i == _level.id))
 			{
 				ClueImage.gameObject.SetActive(true);
 			}
 
 			// Only levels up to the saved global level id can be opened.
-			if (_level.id > Singleton<DataManager>.Instance.GameData.Progress[1])
+			if (_level.id > DataManager.Instance.GameData.Progress[1])
 			{
 				Button.interactable = false;
 				Fader.alpha = .5f;
@@ -136,7 +136,7 @@ namespace EVDARIA.WordTraveler
 
 		public void GoToGameScene()
 		{
-			Singleton<DataManager>.Instance.CurrentLevel = LevelId;
+			DataManager.Instance.CurrentLevel = LevelId;
 			LevelManager.Instance.GoToGameScene();
 		}
 	}

@@ -24,7 +24,7 @@ namespace EVDARIA.WordTraveler
 		public void Start()
 		{
 			Pack currentPack =
-				Singleton<DataManager>.Instance.Packs.FirstOrDefault(p => p.id == Singleton<DataManager>.Instance.CurrentPack);
+				DataManager.Instance.Packs.FirstOrDefault(p => p.id == DataManager.Instance.CurrentPack);
 			// With no matching pack the image and banner are left untouched.
 			if (currentPack == null)
 			{

@@ -28,26 +28,26 @@ namespace EVDARIA.WordTraveler {
         private bool _giveThemHintsForSharing;
 
         public void Awake() {
-            if (Singleton<DataManager>.Instance == null) {
+            if (DataManager.Instance == null) {
                 SceneManager.LoadScene( 0 );
                 enabled = false;
             }
         }
 
         private void Start() {
-            if (Singleton<DataManager>.Instance.GameData.SoundOn) {
+            if (DataManager.Instance.GameData.SoundOn) {
                 PoolManager.Pools[ "Audio" ].Spawn( PackCompleteSound ).Play();
             }
 
-            var tempPack    = Singleton<DataManager>.Instance.Packs.FirstOrDefault(p => p.id == Singleton<DataManager>.Instance.CurrentPack);
-            var newPack     = Singleton<DataManager>.Instance.Packs.FirstOrDefault( p => p.id == (Singleton<DataManager>.Instance.CurrentPack + 1) ); 
+            var tempPack    = DataManager.Instance.Packs.FirstOrDefault(p => p.id == DataManager.Instance.CurrentPack);
+            var newPack     = DataManager.Instance.Packs.FirstOrDefault( p => p.id == (DataManager.Instance.CurrentPack + 1) ); 
 
             // A next pack is required. After the last pack nothing is shown and no progress is
             // recorded.
             if (tempPack == null || newPack == null)
                 return;
 
-            var level = Singleton<DataManager>.Instance.Levels.FirstOrDefault(l => l.packId == Singleton<DataManager>.Instance.CurrentPack && l.levelInPack == Singleton<DataManager>.Instance.CurrentLevel);
+            var level = DataManager.Instance.Levels.FirstOrDefault(l => l.packId == DataManager.Instance.CurrentPack && l.levelInPack == DataManager.Instance.CurrentLevel);
 
             if (level == null)
                 return;
@@ -63,28 +63,28 @@ namespace EVDARIA.WordTraveler {
 
             // Incremented before the Progress[0] comparison, so Progress[0] ends up holding the
             // highest pack reached, not the one just finished.
-            Singleton<DataManager>.Instance.CurrentPack++;
-            Singleton<DataManager>.Instance.CurrentLevel = 1;
+            DataManager.Instance.CurrentPack++;
+            DataManager.Instance.CurrentLevel = 1;
 
             // This block may set the flag, but the pack check below always sets the label and flag
             // after it. That means the share reward depends only on whether a new pack was
             // reached.
-            if (level.id + 1 > Singleton<DataManager>.Instance.GameData.Progress[ 1 ]) {
+            if (level.id + 1 > DataManager.Instance.GameData.Progress[ 1 ]) {
                 ShareButtonText.text    = "Share for a hint!";
                 _giveThemHintsForSharing = true;
 
-                Singleton<DataManager>.Instance.GameData.Progress[ 1 ] = level.id + 1;
-                Singleton<DataManager>.Instance.Save();
+                DataManager.Instance.GameData.Progress[ 1 ] = level.id + 1;
+                DataManager.Instance.Save();
             } 
 
             // Progress[0] is the highest pack unlocked. Reaching a pack above it offers the share
             // reward, and a replay hides the button.
-            if (Singleton<DataManager>.Instance.CurrentPack > Singleton<DataManager>.Instance.GameData.Progress[ 0 ]) {
+            if (DataManager.Instance.CurrentPack > DataManager.Instance.GameData.Progress[ 0 ]) {
                 ShareButtonText.text    = "Share for 3 hints!";
                 _giveThemHintsForSharing = true;
 
-                Singleton<DataManager>.Instance.GameData.Progress[ 0 ] = Singleton<DataManager>.Instance.CurrentPack;
-                Singleton<DataManager>.Instance.Save();
+                DataManager.Instance.GameData.Progress[ 0 ] = DataManager.Instance.CurrentPack;
+                DataManager.Instance.Save();
             } else {
                 ShareButtonText.text    = "Share with your friends!";
                 ShareButton.gameObject.SetActive( false );
@@ -95,13 +95,13 @@ namespace EVDARIA.WordTraveler {
         public void GoBackToGame() {
             DOVirtual.DelayedCall( 0.5f, () => {
                 // Unlike level completion, every pack completion shows an interstitial.
-                Singleton<AdManager>.Instance.ShowInterstitial();
+                AdManager.Instance.ShowInterstitial();
                 SceneManager.LoadScene( "05_Game" );
             } );
         }
 
         public void OnShare( ) {
-            Singleton<FacebookManager>.Instance.Share( "Can you travel farther than me?", ShareCallback );
+            FacebookManager.Instance.Share( "Can you travel farther than me?", ShareCallback );
         }
 
         public void ShareCallback( IShareResult result ) {
@@ -144,13 +144,13 @@ namespace EVDARIA.WordTraveler {
                 _giveThemHintsForSharing = false;
 
                 NPBinding.UI.ShowToast( "Thank you for sharing.  +3 hints!", eToastMessageLength.LONG );
-                Singleton<DataManager>.Instance.GameData.HintsAvailable += 3;
-                Singleton<AnalyticsManager>.Instance.FBShare( "SharePack" );
+                DataManager.Instance.GameData.HintsAvailable += 3;
+                AnalyticsManager.Instance.FBShare( "SharePack" );
             } else {
                 NPBinding.UI.ShowToast( "Thank you for sharing!", eToastMessageLength.LONG );
             }
 
-            Singleton<DataManager>.Instance.Save();
+            DataManager.Instance.Save();
         }
     }
 }

@@ -32,7 +32,7 @@ namespace EVDARIA.WordTraveler
 		public void Start()
 		{
 			// Items whose PackId has no matching pack are removed from the list.
-			_pack = Singleton<DataManager>.Instance.Packs.FirstOrDefault(p => p.id == PackId);
+			_pack = DataManager.Instance.Packs.FirstOrDefault(p => p.id == PackId);
 			if (_pack == null)
 			{
 				Destroy(gameObject);
@@ -48,7 +48,7 @@ namespace EVDARIA.WordTraveler
 			
 			// Packs above the saved pack id are locked and shown half faded, with no progress
 			// text.
-			if (_pack.id > Singleton<DataManager>.Instance.GameData.Progress[0])
+			if (_pack.id > DataManager.Instance.GameData.Progress[0])
 			{
 				Button.interactable = false;
 				Fader.alpha = .5f;
@@ -62,8 +62,8 @@ namespace EVDARIA.WordTraveler
 
 				// Level ids are global and increase through the packs, so levels of this pack with
 				// an id below the saved level id count as completed.
-				int completedLevels = Singleton<DataManager>.Instance.Levels.Where(l => l.packId == _pack.id)
-					.Count(level => level.id < Singleton<DataManager>.Instance.GameData.Progress[1]);
+				int completedLevels = DataManager.Instance.Levels.Where(l => l.packId == _pack.id)
+					.Count(level => level.id < DataManager.Instance.GameData.Progress[1]);
 				int levelsPerPack = 10;
 				if (_pack.id == 1 || _pack.id == 2)
 				{
@@ -91,7 +91,7 @@ namespace EVDARIA.WordTraveler
 
 		public void GoToLevelsScene()
 		{
-			Singleton<DataManager>.Instance.CurrentPack = PackId;
+			DataManager.Instance.CurrentPack = PackId;
 			PackManager.Instance.GoToLevelsScene();
 		}
 	}
