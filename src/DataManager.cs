@@ -274,7 +274,7 @@ namespace EVDARIA.WordTraveler {
             // levelInPack comes from JSON order. It resets to 1 whenever packId changes, so each
             // pack's levels must be listed together. For example, packIds 1,1,1,2 give 1,2,3,1.
             var oldId = 0;
-            var levelToCheck = 0;
+            var levelInPack = 0;
 
             foreach (var level in tempLevels) {
                 var ld = new Level {
@@ -286,18 +286,18 @@ namespace EVDARIA.WordTraveler {
                 };
 
                 if (oldId != ld.packId) {
-                    levelToCheck = 1;
+                    levelInPack = 1;
                 } else {
-                    levelToCheck++;
+                    levelInPack++;
                 }
 
-                ld.levelInPack = levelToCheck;
+                ld.levelInPack = levelInPack;
 
                 oldId = ld.packId;
 
                 // SetupPacks must run first. A level whose packId has no pack gives null here and
                 // throws.
-                var pack = Packs.Find(pack1 => pack1.id == ld.packId);
+                var pack = Packs.Find(p => p.id == ld.packId);
                 // Packs 1 and 2 split their points by 10, and the rest by 20, using integer
                 // division. For example, 200 points gives 20 or 10 per level.
                 switch (pack.id) {

@@ -592,13 +592,11 @@ namespace EVDARIA.WordTraveler {
         yield return Timing.WaitForSeconds(tile.MoveOffScreenInterval);
       }
 
-      RectPoint p;
       // Walks the grid in reverse so each tile is moved before the cell it lands in is read. A
       // tile drops by the number of cleared cells below it in its column; with cleared rows 3 and
       // 4 under row 1, it moves to row 3.
       foreach (var point in _grid.Reverse().Where(b => _grid[b].State == Tile.STATE.NORMAL)) {
-        p = point;
-        int pointsToMove = emptyPoints.Count(ep => ep.X == p.X && ep.Y > p.Y);
+        int pointsToMove = emptyPoints.Count(ep => ep.X == point.X && ep.Y > point.Y);
         if (pointsToMove == 0) {
           continue;
         }

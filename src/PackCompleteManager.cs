@@ -39,12 +39,12 @@ namespace EVDARIA.WordTraveler {
                 PoolManager.Pools[ "Audio" ].Spawn( PackCompleteSound ).Play();
             }
 
-            var tempPack    = DataManager.Instance.Packs.FirstOrDefault(p => p.id == DataManager.Instance.CurrentPack);
+            var oldPack     = DataManager.Instance.Packs.FirstOrDefault(p => p.id == DataManager.Instance.CurrentPack);
             var newPack     = DataManager.Instance.Packs.FirstOrDefault( p => p.id == (DataManager.Instance.CurrentPack + 1) ); 
 
             // A next pack is required. After the last pack nothing is shown and no progress is
             // recorded.
-            if (tempPack == null || newPack == null)
+            if (oldPack == null || newPack == null)
                 return;
 
             var level = DataManager.Instance.Levels.FirstOrDefault(l => l.packId == DataManager.Instance.CurrentPack && l.levelInPack == DataManager.Instance.CurrentLevel);
@@ -55,9 +55,9 @@ namespace EVDARIA.WordTraveler {
             // The new pack image starts at zero scale, so it is hidden until it is scaled up.
             PackImageNew.gameObject.transform.localScale = Vector3.zero;
 
-            PackImageOld.sprite     = Instantiate( tempPack.sprite );
+            PackImageOld.sprite     = Instantiate( oldPack.sprite );
             PackImageNew.sprite     = Instantiate( newPack.sprite );
-            PackTextOld.text        = tempPack.name;
+            PackTextOld.text        = oldPack.name;
             PackTextNew.text        = newPack.name;
             PackCompleteText.text   = "Pack Complete!";
 
